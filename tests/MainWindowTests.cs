@@ -146,5 +146,173 @@ namespace vsdiagview.Tests
 			Assert.False(LoadedItems(window));
 			window.Close();
 		}
+
+		[Fact]
+		public void CorrectionLoadsAMalformedLogOnlyWhenAccepted()
+		{
+			string log = WriteLog("bad.xml", Encoding.ASCII.GetBytes("<A _ElementDisplayName='Root' k='a\u0001b'/>"));
+
+			Modal yes = Modal.Answer(("File Format Error", message => Modal.Press(message, "Yes")));
+			MainWindow window = Show(log);
+			Assert.Equal(1, yes.Answered);
+			Assert.Equal("Root", Names(Tree(window).Nodes));
+			Assert.Equal("k: a\u007fb\r\n", Details(window));
+			Assert.True(LoadedItems(window));
+			window.Close();
+
+			Modal no = Modal.Answer(("File Format Error", message => Modal.Press(message, "No")));
+			window = Show(log);
+			Assert.Equal(1, no.Answered);
+			Assert.Equal("", Names(Tree(window).Nodes));
+			Assert.False(LoadedItems(window));
+			window.Close();
+
+			// An unclosed tag is still wrong after filtering, and the second message says so.
+			Modal twice = Modal.Answer(("File Format Error", message => Modal.Press(message, "Yes")), ("File Format Error", message => Modal.Press(message, "OK")));
+			window = Show(WriteLog("<A _ElementDisplayName='Root'>"));
+			Assert.Equal(2, twice.Answered);
+			Assert.Equal("", Names(Tree(window).Nodes));
+			Assert.Equal("Vssdiag log file is not loaded", Status(window));
+			Assert.False(LoadedItems(window));
+			window.Close();
+		}
+
+		[Fact]
+		public void SelectingANodeShowsItsAttributesOrItsXRefFile()
+		{
+			string log = WriteLog("<A _ElementDisplayName='Root' _ElementIcon='0' Machine='M1' Port='80'><B _ElementDisplayName='Empty' Size='1'/><C _ElementDisplayName='Linked' XRef='linked.txt' Other='x'/><D _ElementDisplayName='Lost' XRef='missing.txt'/></A>");
+			string dir = Path.GetDirectoryName(log);
+			File.WriteAllText(Path.Combine(dir, "linked.txt"), "linked text");
+			MainWindow window = Show(log);
+			TreeNode root = Tree(window).Nodes[0];
+
+			Assert.Equal("Root(Empty Linked Lost)", Names(Tree(window).Nodes));
+			Assert.Equal("Machine: M1\r\nPort: 80\r\n", Details(window));
+			Assert.Equal(0, root.ImageIndex);
+			Assert.Equal(1, root.Nodes[0].ImageIndex);
+			Tree(window).SelectedNode = root.Nodes[0];
+			Assert.Equal("Size: 1\r\n", Details(window));
+			Tree(window).SelectedNode = root.Nodes[1];
+			Assert.Equal("linked text", Details(window));
+			Tree(window).SelectedNode = root.Nodes[2];
+			Assert.Equal("ERROR: missing file '" + dir + "\\missing.txt'", Details(window));
+			window.Close();
+		}
+
+		[Fact]
+		public void CopyNodeNamePutsTheSelectedNodesFullPathOnTheClipboard()
+		{
+			MainWindow window = Show(WriteLog(Nested));
+			Tree(window).SelectedNode = Tree(window).Nodes[0].Nodes[1].Nodes[0];
+			Item(window, "menuItemCopyNodeName").PerformClick();
+			Assert.Equal("Root\\Two\\Deep", Clipboard.GetText());
+			window.Close();
+		}
+
+		[Fact]
+		public void StatusBarItemHidesAndShowsTheStatusBar()
+		{
+			MainWindow window = Show("");
+			MenuItem item = Item(window, "menuItemStatusBar");
+			StatusBar bar = Modal.Field<StatusBar>(window, "MainStatusBar");
+			item.PerformClick();
+			Assert.False(bar.Visible || item.Checked);
+			item.PerformClick();
+			Assert.True(bar.Visible && item.Checked);
+			window.Close();
+		}
+
+		[Fact]
+		public void RefreshReloadsTheLogTheWayItWasLoaded()
+		{
+			string log = WriteLog(Nested);
+			MainWindow window = Show(log);
+			File.WriteAllText(log, "<A _ElementDisplayName='New'/>");
+			Item(window, "menuItemRefresh").PerformClick();
+			Assert.Equal("New", Names(Tree(window).Nodes));
+			window.Close();
+
+			string bad = WriteLog("bad.xml", Encoding.ASCII.GetBytes("<A _ElementDisplayName='Root' k='\u0001'/>"));
+			Modal.Answer(("File Format Error", message => Modal.Press(message, "Yes")));
+			window = Show(bad);
+			File.WriteAllBytes(bad, Encoding.ASCII.GetBytes("<A _ElementDisplayName='Again' k='\u0001'/>"));
+			// Reloaded through the correction, the log asks nothing again.
+			Modal asked = Modal.Answer(("File Format Error", message => Modal.Press(message, "No")));
+			Item(window, "menuItemRefresh").PerformClick();
+			Assert.Equal(0, asked.Answered);
+			Assert.Equal("Again", Names(Tree(window).Nodes));
+			window.Close();
+		}
+
+		[Fact]
+		public void ExitEndsTheApplicationRun()
+		{
+			CloseReason reason = CloseReason.None;
+			Modal.Answer(("VSS Diag Viewer", form =>
+			{
+				form.FormClosing += (sender, e) => reason = e.CloseReason;
+				Item((MainWindow)form, "menuItemExit").PerformClick();
+			}));
+			typeof(MainWindow).GetField("vsdiagviewFileArg", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
+			typeof(MainWindow).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new string[0] });
+			Assert.Equal(CloseReason.ApplicationExitCall, reason);
+		}
+
+		[Fact]
+		public void FindSelectsTheNextMatchAndFindNextMovesOnWithoutWrapping()
+		{
+			MainWindow window = Show(WriteLog("<R _ElementDisplayName='Root'><A _ElementDisplayName='Alpha'><B _ElementDisplayName='Beta'/></A><G _ElementDisplayName='Gamma'><A _ElementDisplayName='alphabet'/></G><D _ElementDisplayName='Delta'/></R>"));
+			TreeView tree = Tree(window);
+			MenuItem findNext = Item(window, "menuItemFindNext");
+
+			// Cancel, or an empty string, changes nothing.
+			Modal cancelled = Modal.Answer(("Find", dialog => { ((FindDialog)dialog).textBoxFindWhat.Text = "Delta"; Modal.Press(dialog, "Cancel"); }));
+			Item(window, "menuItemFind").PerformClick();
+			Modal.Answer(("Find", dialog => { ((FindDialog)dialog).textBoxFindWhat.Text = ""; Modal.Press(dialog, "Find Next"); }));
+			Item(window, "menuItemFind").PerformClick();
+			Assert.Equal(1, cancelled.Answered);
+			Assert.Equal("Root", tree.SelectedNode.Text);
+			Assert.False(findNext.Enabled);
+
+			Modal found = Modal.Answer(("Find", dialog => { ((FindDialog)dialog).textBoxFindWhat.Text = "ALPHA"; Modal.Press(dialog, "Find Next"); }));
+			Item(window, "menuItemFind").PerformClick();
+			Assert.Equal(1, found.Answered);
+			Assert.Equal("Alpha", tree.SelectedNode.Text);
+			findNext.PerformClick();
+			Assert.Equal("alphabet", tree.SelectedNode.Text);
+			findNext.PerformClick();
+			Assert.Equal("alphabet", tree.SelectedNode.Text);
+
+			// A cancelled Find keeps the string that Find Next searches for.
+			Modal.Answer(("Find", dialog => { ((FindDialog)dialog).textBoxFindWhat.Text = "Delta"; Modal.Press(dialog, "Cancel"); }));
+			Item(window, "menuItemFind").PerformClick();
+			tree.SelectedNode = tree.Nodes[0];
+			findNext.PerformClick();
+			Assert.Equal("Alpha", tree.SelectedNode.Text);
+			window.Close();
+		}
+
+		[Fact]
+		public void AboutShowsTheNameAndVersionAndOkClosesIt()
+		{
+			MainWindow window = Show("");
+			string text = "";
+			DialogResult result = DialogResult.None;
+			Modal.Answer(("About VSS Diag Viewer", dialog =>
+			{
+				foreach (Control control in dialog.Controls)
+				{
+					text += control.Text + "\n";
+				}
+				Modal.Press(dialog, "OK");
+				result = dialog.DialogResult;
+			}));
+			Item(window, "menuItemAbout").PerformClick();
+			// The name and version are the program's assembly's, not the test's.
+			Assert.Contains("vsdiagview\n", text);
+			Assert.Contains("Version " + typeof(MainWindow).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion + "\n", text);
+			Assert.Equal(DialogResult.OK, result);
+			window.Close();
+		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -11,12 +10,14 @@ namespace vsdiagview.Tests
 {
 	// Answers the forms that a test's call opens modally: a WinForms timer, started before the
 	// call, ticks inside the form's message loop and hands each step the open form whose title
-	// it names. A step not met within ten seconds closes the newest form, so a broken job fails
-	// instead of hanging.
+	// it names. While a step waits, or its form stays open, the newest form is closed after ten
+	// seconds, so a broken job fails instead of hanging. A new Answer stops the one before.
 	internal sealed class Modal
 	{
+		private static Modal current;
 		private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 		private readonly (string title, Action<Form> act)[] steps;
+		private Form last;
 		private int ticks;
 
 		// The number of steps whose form opened and was answered.
@@ -24,7 +25,9 @@ namespace vsdiagview.Tests
 
 		public static Modal Answer(params (string title, Action<Form> act)[] steps)
 		{
-			return new Modal(steps);
+			current?.timer.Stop();
+			current = new Modal(steps);
+			return current;
 		}
 
 		private Modal((string title, Action<Form> act)[] steps)
@@ -37,19 +40,21 @@ namespace vsdiagview.Tests
 
 		private void Tick(object sender, EventArgs e)
 		{
-			if (this.Answered == this.steps.Length)
+			FormCollection forms = Application.OpenForms;
+			if (this.Answered == this.steps.Length && !this.last.Visible)
 			{
 				this.timer.Stop();
 				return;
 			}
-			FormCollection forms = Application.OpenForms;
-			foreach (Form form in forms)
+			// Newest first, so a window that a failed test left open is not taken for the one asked.
+			for (int i = forms.Count - 1; i >= 0; i--)
 			{
-				if (form.Visible && form.Text == this.steps[this.Answered].title)
+				Form form = forms[i];
+				if (this.Answered < this.steps.Length && form != this.last && form.Visible && form.Text == this.steps[this.Answered].title)
 				{
 					this.ticks = 0;
-					this.Answered++;
-					this.steps[this.Answered - 1].act(form);
+					this.last = form;
+					this.steps[this.Answered++].act(form);
 					return;
 				}
 			}
