@@ -506,7 +506,7 @@ namespace vsdiagview
 		// ViewData using XmlTextReader
 		private bool ViewData(string fileName)
 		{
-			string basePath = Path.GetDirectoryName(fileName);
+			string basePath = Path.GetDirectoryName(Path.GetFullPath(fileName));
 
 			this.treeViewData.Nodes.Clear();
 			this.attributes.Clear();
@@ -587,7 +587,7 @@ namespace vsdiagview
 
 			MemoryStream ms = new MemoryStream(xml);		
 
-			string basePath = Path.GetDirectoryName(fileName);
+			string basePath = Path.GetDirectoryName(Path.GetFullPath(fileName));
 
 			this.treeViewData.Nodes.Clear();
 			this.attributes.Clear();

@@ -183,7 +183,9 @@ namespace vsdiagview.Tests
 			string log = WriteLog("<A _ElementDisplayName='Root' _ElementIcon='0' Machine='M1' Port='80'><B _ElementDisplayName='Empty' Size='1'/><C _ElementDisplayName='Linked' XRef='linked.txt' Other='x'/><D _ElementDisplayName='Lost' XRef='missing.txt'/></A>");
 			string dir = Path.GetDirectoryName(log);
 			File.WriteAllText(Path.Combine(dir, "linked.txt"), "linked text");
-			MainWindow window = Show(log);
+			// Named relative to the working folder, the log still finds its XRef files beside it.
+			Directory.SetCurrentDirectory(dir);
+			MainWindow window = Show("log.xml");
 			TreeNode root = Tree(window).Nodes[0];
 
 			Assert.Equal("Root(Empty Linked Lost)", Names(Tree(window).Nodes));
