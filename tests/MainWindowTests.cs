@@ -72,6 +72,14 @@ namespace vsdiagview.Tests
 			return names.Trim();
 		}
 
+		// Runs Main as the program starts. Main runs once a process, so the argument an earlier
+		// call left is reset.
+		private static void RunMain(string[] args)
+		{
+			typeof(MainWindow).GetField("vsdiagviewFileArg", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
+			typeof(MainWindow).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { args });
+		}
+
 		// Types a path into the file dialog's editable name box and presses Open.
 		private static void Choose(Form dialog, string path)
 		{
@@ -89,7 +97,6 @@ namespace vsdiagview.Tests
 		public void MainLoadsTheLogNamedByItsOnlyArgument()
 		{
 			string log = WriteLog(Nested);
-			MethodInfo main = typeof(MainWindow).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
 			foreach (string[] args in new string[][] { new string[] { log }, new string[0], new string[] { log, log } })
 			{
 				string tree = null, selected = null, status = null;
@@ -103,9 +110,7 @@ namespace vsdiagview.Tests
 					loaded = LoadedItems(window);
 					form.Close();
 				}));
-				// Main runs once a process, so the argument an earlier call left is reset.
-				typeof(MainWindow).GetField("vsdiagviewFileArg", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
-				main.Invoke(null, new object[] { args });
+				RunMain(args);
 
 				if (args.Length == 1)
 				{
@@ -255,8 +260,7 @@ namespace vsdiagview.Tests
 				form.FormClosing += (sender, e) => reason = e.CloseReason;
 				Item((MainWindow)form, "menuItemExit").PerformClick();
 			}));
-			typeof(MainWindow).GetField("vsdiagviewFileArg", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
-			typeof(MainWindow).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new string[0] });
+			RunMain(new string[0]);
 			Assert.Equal(CloseReason.ApplicationExitCall, reason);
 		}
 
