@@ -407,10 +407,12 @@ namespace vsdiagview
 					result = ViewData2(xmlFileName);
 				}
 
-				// Copy, Find and Refresh stay disabled until a load succeeds, which also ensures a
-				// selected node exists for CopyNodeName and FindNext.
+				// Copy, Find and Refresh stay disabled until a load succeeds, and a failed load
+				// also disables Find Next, which ensures a selected node exists for CopyNodeName
+				// and FindNext.
 				this.menuItemCopyNodeName.Enabled = result;
 				this.menuItemFind.Enabled = result;
+				this.menuItemFindNext.Enabled = this.menuItemFindNext.Enabled && result;
 				this.menuItemRefresh.Enabled = result;
 			}
 
@@ -486,14 +488,21 @@ namespace vsdiagview
 		{
 			// Reloads the same way the last file was opened, so a file that needed filtering keeps
 			// being filtered.
+			bool result;
 			if (this.bUseViewData2)
 			{
-				this.ViewData2(xmlFileName);
+				result = this.ViewData2(xmlFileName);
 			}
 			else
 			{
-				this.ViewData(xmlFileName);
+				result = this.ViewData(xmlFileName);
 			}
+
+			// After a failed reload, the items that need a selected node stay disabled until a
+			// load succeeds. Refresh stays enabled to load the file again.
+			this.menuItemCopyNodeName.Enabled = result;
+			this.menuItemFind.Enabled = result;
+			this.menuItemFindNext.Enabled = this.menuItemFindNext.Enabled && result;
 		}
 
 		// Display about box

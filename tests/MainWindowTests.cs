@@ -237,6 +237,18 @@ namespace vsdiagview.Tests
 			File.WriteAllText(log, "<A _ElementDisplayName='New'/>");
 			Item(window, "menuItemRefresh").PerformClick();
 			Assert.Equal("New", Names(Tree(window).Nodes));
+
+			// A reload that fails leaves no node selected, so only Refresh stays enabled until one
+			// succeeds.
+			Modal.Answer(("Find", dialog => { ((FindDialog)dialog).textBoxFindWhat.Text = "New"; Modal.Press(dialog, "Find Next"); }));
+			Item(window, "menuItemFind").PerformClick();
+			File.WriteAllText(log, "<A _ElementDisplayName='Broken'>");
+			Modal.Answer(("File Format Error", message => Modal.Press(message, "No")));
+			Item(window, "menuItemRefresh").PerformClick();
+			Assert.False(Item(window, "menuItemCopyNodeName").Enabled || Item(window, "menuItemFind").Enabled || Item(window, "menuItemFindNext").Enabled);
+			File.WriteAllText(log, "<A _ElementDisplayName='Fixed'/>");
+			Item(window, "menuItemRefresh").PerformClick();
+			Assert.True(LoadedItems(window));
 			window.Close();
 
 			string bad = WriteLog("bad.xml", Encoding.ASCII.GetBytes("<A _ElementDisplayName='Root' k='\u0001'/>"));
@@ -295,6 +307,11 @@ namespace vsdiagview.Tests
 			tree.SelectedNode = tree.Nodes[0];
 			findNext.PerformClick();
 			Assert.Equal("Alpha", tree.SelectedNode.Text);
+
+			// A log that fails to open leaves no node to search from.
+			Modal.Answer(("Open", dialog => Choose(dialog, WriteLog("<A _ElementDisplayName='Broken'>"))), ("File Format Error", message => Modal.Press(message, "No")));
+			Item(window, "menuItemOpen").PerformClick();
+			Assert.False(findNext.Enabled);
 			window.Close();
 		}
 
