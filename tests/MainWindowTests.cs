@@ -238,7 +238,7 @@ namespace vsdiagview.Tests
 			Item(window, "menuItemRefresh").PerformClick();
 			Assert.Equal("New", Names(Tree(window).Nodes));
 
-			// A reload that fails leaves no node selected, so only Refresh stays enabled until one
+			// A reload that fails leaves an empty tree, so only Refresh stays enabled until one
 			// succeeds.
 			Modal.Answer(("Find", dialog => { ((FindDialog)dialog).textBoxFindWhat.Text = "New"; Modal.Press(dialog, "Find Next"); }));
 			Item(window, "menuItemFind").PerformClick();
