@@ -382,8 +382,7 @@ namespace vsdiagview
 			openFileDlg.CheckFileExists = true;
 			openFileDlg.CheckPathExists = true;
 
-			DialogResult CancelledByUser = openFileDlg.ShowDialog();
-			if (CancelledByUser == DialogResult.OK)
+			if (openFileDlg.ShowDialog() == DialogResult.OK)
 			{
 				string name = openFileDlg.FileName;
 
@@ -439,8 +438,7 @@ namespace vsdiagview
 		{
 			FindDialog findDialog = new FindDialog();
 			findDialog.textBoxFindWhat.Text = this.searchedString;
-			DialogResult CancelledByUser = findDialog.ShowDialog();
-			if(CancelledByUser == DialogResult.OK)
+			if(findDialog.ShowDialog() == DialogResult.OK)
 			{
 				string str = findDialog.textBoxFindWhat.Text;
 				if(str != null && str != "")
