@@ -17,14 +17,14 @@ namespace vsdiagview
 		private System.Windows.Forms.MenuItem menuItemView;
 		private System.Windows.Forms.MenuItem menuItemHelp;
 		private System.Windows.Forms.MenuItem menuItemOpen;
-		private System.Windows.Forms.MenuItem menuItemFileSeprator1;
+		private System.Windows.Forms.MenuItem menuItemFileSeparator1;
 		private System.Windows.Forms.MenuItem menuItemExit;
 		private System.Windows.Forms.MenuItem menuItemCopyNodeName;
-		private System.Windows.Forms.MenuItem menuItemEditSeprator1;
+		private System.Windows.Forms.MenuItem menuItemEditSeparator1;
 		private System.Windows.Forms.MenuItem menuItemFind;
 		private System.Windows.Forms.MenuItem menuItemFindNext;
 		private System.Windows.Forms.MenuItem menuItemStatusBar;
-		private System.Windows.Forms.MenuItem menuItemViewSeprator1;
+		private System.Windows.Forms.MenuItem menuItemViewSeparator1;
 		private System.Windows.Forms.MenuItem menuItemRefresh;
 		private System.Windows.Forms.MenuItem menuItemAbout;
 
@@ -89,16 +89,16 @@ namespace vsdiagview
 			this.MainWindowMenu = new System.Windows.Forms.MainMenu();
 			this.menuItemFile = new System.Windows.Forms.MenuItem();
 			this.menuItemOpen = new System.Windows.Forms.MenuItem();
-			this.menuItemFileSeprator1 = new System.Windows.Forms.MenuItem();
+			this.menuItemFileSeparator1 = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.menuItemEdit = new System.Windows.Forms.MenuItem();
 			this.menuItemCopyNodeName = new System.Windows.Forms.MenuItem();
-			this.menuItemEditSeprator1 = new System.Windows.Forms.MenuItem();
+			this.menuItemEditSeparator1 = new System.Windows.Forms.MenuItem();
 			this.menuItemFind = new System.Windows.Forms.MenuItem();
 			this.menuItemFindNext = new System.Windows.Forms.MenuItem();
 			this.menuItemView = new System.Windows.Forms.MenuItem();
 			this.menuItemStatusBar = new System.Windows.Forms.MenuItem();
-			this.menuItemViewSeprator1 = new System.Windows.Forms.MenuItem();
+			this.menuItemViewSeparator1 = new System.Windows.Forms.MenuItem();
 			this.menuItemRefresh = new System.Windows.Forms.MenuItem();
 			this.menuItemHelp = new System.Windows.Forms.MenuItem();
 			this.menuItemAbout = new System.Windows.Forms.MenuItem();
@@ -122,7 +122,7 @@ namespace vsdiagview
 			this.menuItemFile.Index = 0;
 			this.menuItemFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						  this.menuItemOpen,
-																						  this.menuItemFileSeprator1,
+																						  this.menuItemFileSeparator1,
 																						  this.menuItemExit});
 			this.menuItemFile.Text = "File";
 			// 
@@ -132,10 +132,10 @@ namespace vsdiagview
 			this.menuItemOpen.Text = "Open...";
 			this.menuItemOpen.Click += new System.EventHandler(this.MenuItemHandler);
 			// 
-			// menuItemFileSeprator1
+			// menuItemFileSeparator1
 			// 
-			this.menuItemFileSeprator1.Index = 1;
-			this.menuItemFileSeprator1.Text = "-";
+			this.menuItemFileSeparator1.Index = 1;
+			this.menuItemFileSeparator1.Text = "-";
 			// 
 			// menuItemExit
 			// 
@@ -148,7 +148,7 @@ namespace vsdiagview
 			this.menuItemEdit.Index = 1;
 			this.menuItemEdit.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						  this.menuItemCopyNodeName,
-																						  this.menuItemEditSeprator1,
+																						  this.menuItemEditSeparator1,
 																						  this.menuItemFind,
 																						  this.menuItemFindNext});
 			this.menuItemEdit.Text = "Edit";
@@ -160,10 +160,10 @@ namespace vsdiagview
 			this.menuItemCopyNodeName.Text = "Copy Node Name";
 			this.menuItemCopyNodeName.Click += new System.EventHandler(this.MenuItemHandler);
 			// 
-			// menuItemEditSeprator1
+			// menuItemEditSeparator1
 			// 
-			this.menuItemEditSeprator1.Index = 1;
-			this.menuItemEditSeprator1.Text = "-";
+			this.menuItemEditSeparator1.Index = 1;
+			this.menuItemEditSeparator1.Text = "-";
 			// 
 			// menuItemFind
 			// 
@@ -186,7 +186,7 @@ namespace vsdiagview
 			this.menuItemView.Index = 2;
 			this.menuItemView.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						  this.menuItemStatusBar,
-																						  this.menuItemViewSeprator1,
+																						  this.menuItemViewSeparator1,
 																						  this.menuItemRefresh});
 			this.menuItemView.Text = "View";
 			// 
@@ -197,10 +197,10 @@ namespace vsdiagview
 			this.menuItemStatusBar.Text = "Status Bar";
 			this.menuItemStatusBar.Click += new System.EventHandler(this.MenuItemHandler);
 			// 
-			// menuItemViewSeprator1
+			// menuItemViewSeparator1
 			// 
-			this.menuItemViewSeprator1.Index = 1;
-			this.menuItemViewSeprator1.Text = "-";
+			this.menuItemViewSeparator1.Index = 1;
+			this.menuItemViewSeparator1.Text = "-";
 			// 
 			// menuItemRefresh
 			// 
@@ -392,7 +392,7 @@ namespace vsdiagview
 					return;
 				}
 
-				// Assume to call XmlTerxtReader firstly, its format is wrong, use bool  var to determine whether to call ViewData2 or not
+				// Assume to call XmlTextReader firstly, its format is wrong, use bool  var to determine whether to call ViewData2 or not
 				this.bUseViewData2 = false;
 
 				xmlFileName = name;
@@ -713,10 +713,10 @@ namespace vsdiagview
 			} 
 		}
 
-		// Find node in treeview with name str, exclueSubNodes==true to only find sibling node
-		private System.Windows.Forms.TreeNode AdvDepthFirstSearch(string str, System.Windows.Forms.TreeNode node, bool exclueSubNodes)
+		// Find node in treeview with name str, excludeSubNodes==true to only find sibling node
+		private System.Windows.Forms.TreeNode AdvDepthFirstSearch(string str, System.Windows.Forms.TreeNode node, bool excludeSubNodes)
 		{
-			if (!exclueSubNodes)
+			if (!excludeSubNodes)
 			{
 				// check the subnodes
 				System.Windows.Forms.TreeNode foundNode = this.SubNodeDepthFirstSearch(str, node, true);
@@ -758,8 +758,8 @@ namespace vsdiagview
 			return null;
 		}
 		
-		// Find node in treeview with name str, exclueThisNode==true only find subnode
-		private System.Windows.Forms.TreeNode SubNodeDepthFirstSearch(string str, System.Windows.Forms.TreeNode node, bool exclueThisNode)
+		// Find node in treeview with name str, excludeThisNode==true only find subnode
+		private System.Windows.Forms.TreeNode SubNodeDepthFirstSearch(string str, System.Windows.Forms.TreeNode node, bool excludeThisNode)
 		{
 			if(node == null)
 			{
@@ -767,7 +767,7 @@ namespace vsdiagview
 			}
 
 			// This is a pre-order search, so a node is tested before its children.
-			if(!exclueThisNode && this.IsSubString(str, node.Text))
+			if(!excludeThisNode && this.IsSubString(str, node.Text))
 			{
 				return node;
 			}
